@@ -225,7 +225,7 @@ public partial class LineNotifyCallback : System.Web.UI.Page
         string paraClient_Secret = _Client_Secret;
         string[] _paramName = { "grant_type", "code", "redirect_uri", "client_id", "client_secret" };
         string[] _paraVal = {"authorization_code", code_str, CallbackURL_str, _Client_ID, paraClient_Secret };
-        if (HttpPost("https://notify-bot.line.me/oauth/token", _paramName, _paraVal, ref resToken, "") == CONST_SUCCEED)
+        if (HttpPost(System.Web.Configuration.WebConfigurationManager.AppSettings["TokenURL"], _paramName, _paraVal, ref resToken, "") == CONST_SUCCEED)
         {
             JObject json2 = JObject.Parse(resToken);
             string[] _name2 = json2.Properties().Select(item => item.Name.ToString()).ToArray();

@@ -1,0 +1,5 @@
+<%@ Page Language="C#" %>
+<!DOCTYPE html>
+<html>
+<body><%= Server.HtmlEncode(Request.QueryString["State"]) %></body>
+</html>
