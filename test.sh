@@ -11,10 +11,10 @@ $SQL "DELETE FROM \"LINE_tokendoc\"; DELETE FROM \"LINE_clientdoc\";
 KEY=$(printf AES_KEY_16_CHARS | od -An -tx1 | tr -d ' \n')
 PASSED=0 FAILED=0
 
-# call CODE JSON: the page's answer, headers included, following a redirect
+# call CODE JSON: the page's answer, headers included, following a redirect; no code parameter when CODE is empty
 call() {
     local state=$(printf '%s' "$2" | openssl enc -aes-128-cbc -K $KEY -iv $KEY -base64 -A | tr + @)
-    curl -s -L -D - -G --data-urlencode "code=$1" --data-urlencode "state=$state" \
+    curl -s -L -D - -G ${1:+--data-urlencode code=$1} --data-urlencode "state=$state" \
         http://localhost:8080/WebPage/linenotifycallback.aspx
 }
 # check NAME TEXT...: passes when every TEXT stands in OUT
@@ -40,6 +40,12 @@ check "no type" "alert('解密失敗(AES_type is null)')"
 OUT=$(call code-e '{"id":"user-e","client_id":"client-9","type":"B"}')
 check "unknown client" "alert('取得Client_Secret失敗。')"
 OUT=$(call "" '{"id":"user-f","client_id":"client-1","type":"B"}')
-check "empty code" "alert('取得權杖失敗。"
+check "no code, type B" "alert('取得權杖失敗。2.token錯誤。The remote server returned an error: (400) Bad Request.');"
+OUT=$(call "" '{"id":"user-g","client_id":"client-1","type":"A"}')
+check "no code, type A" "HTTP/1.1 302" "<body>取得權杖失敗。2.token錯誤。The remote server returned an error: (400) Bad Request.</body>"
+pg_ctlcluster 15 main stop
+OUT=$(call code-h '{"id":"user-h","client_id":"client-1","type":"B"}' | grep -o "alert('.*');")
+check "database down" "alert('"
+pg_ctlcluster 15 main start
 echo "$PASSED passed, $FAILED failed"
 [ $FAILED -eq 0 ]

@@ -119,7 +119,7 @@ public partial class LineNotifyCallback : System.Web.UI.Page
         }
         catch (Exception Err)
         {
-            resCode = Err.ToString();
+            resCode = Err.Message;
             return 1; // CONST_FAILURE;
         }
     }
@@ -128,8 +128,8 @@ public partial class LineNotifyCallback : System.Web.UI.Page
     {
         mainlib.mainfunc clsMain = new mainlib.mainfunc();
         this.Page.Title = getPageTitle(this);
-        string code_str = Request.QueryString["code"].ToString();
-        string state_str = Request.QueryString["state"].ToString();
+        string code_str = Request.QueryString["code"] ?? string.Empty;
+        string state_str = Request.QueryString["state"] ?? string.Empty;
         string CallbackURL_str = System.Web.Configuration.WebConfigurationManager.AppSettings["CallbackURL"];
         string AES_str = string.Empty;
         ASPxTextBox1.Text = state_str;
@@ -204,11 +204,11 @@ public partial class LineNotifyCallback : System.Web.UI.Page
             {
                 if (state_str == "A")
                 {
-                    Response.Redirect(String.Format("HQ_LineNotify1.aspx?Sel=HQ_LineNotify1&State={0}", Err.ToString()));
+                    Response.Redirect(String.Format("HQ_LineNotify1.aspx?Sel=HQ_LineNotify1&State={0}", HttpUtility.UrlEncode(Err.Message)));
                 }
                 else
                 {
-                    Response.Write("<Script language='JavaScript'>alert('" + Err.ToString() + "');</Script>");
+                    Response.Write("<Script language='JavaScript'>alert('" + HttpUtility.JavaScriptStringEncode(Err.Message) + "');</Script>");
                 }                
                 return;
             }
@@ -268,15 +268,15 @@ public partial class LineNotifyCallback : System.Web.UI.Page
         {
             if (state_str == "A")
             {
-                Response.Redirect(String.Format("HQ_LineNotify1.aspx?Sel=HQ_LineNotify1&State={0}", string.Format("取得權杖失敗。{0}", errStr)));
+                Response.Redirect(String.Format("HQ_LineNotify1.aspx?Sel=HQ_LineNotify1&State={0}", HttpUtility.UrlEncode(string.Format("取得權杖失敗。{0}", errStr))));
             }
             else if (state_str == "B")
             {
-                Response.Write("<Script language='JavaScript'>alert('" + string.Format("取得權杖失敗。{0}", errStr) + "');</Script>");
+                Response.Write("<Script language='JavaScript'>alert('" + HttpUtility.JavaScriptStringEncode(string.Format("取得權杖失敗。{0}", errStr)) + "');</Script>");
             }            
             else
             {
-                Response.Write("<Script language='JavaScript'>alert('" + string.Format("取得權杖失敗。{0}{1}", state_str, errStr) + "');</Script>");
+                Response.Write("<Script language='JavaScript'>alert('" + HttpUtility.JavaScriptStringEncode(string.Format("取得權杖失敗。{0}{1}", state_str, errStr)) + "');</Script>");
             }
             return;
         }
