@@ -115,12 +115,12 @@ public partial class LineNotifyCallback : System.Web.UI.Page
                 StreamReader reader2 = new StreamReader(response.GetResponseStream());
                 resCode = reader2.ReadToEnd();
             }
-            return 0; // CONST_SUCCEED;
+            return CONST_SUCCEED;
         }
         catch (Exception Err)
         {
             resCode = Err.Message;
-            return 1; // CONST_FAILURE;
+            return CONST_FAILURE;
         }
     }
 
