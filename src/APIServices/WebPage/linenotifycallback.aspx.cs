@@ -112,8 +112,8 @@ public partial class LineNotifyCallback : System.Web.UI.Page
             // Get the response.
             using (HttpWebResponse response = request.GetResponse() as HttpWebResponse)
             {
-                StreamReader reader2 = new StreamReader(response.GetResponseStream());
-                resCode = reader2.ReadToEnd();
+                StreamReader reader = new StreamReader(response.GetResponseStream());
+                resCode = reader.ReadToEnd();
             }
             return CONST_SUCCEED;
         }
