@@ -138,7 +138,7 @@ public partial class LineNotifyCallback : System.Web.UI.Page
         AES_str = clsMain.aesDecryptBase64(state_str, "AES_KEY_16_CHARS");
         ASPxTextBox3.Text = AES_str;
         JObject json = JObject.Parse(AES_str);
-        string[] _name = json.Properties().Select(item => item.Name.ToString()).ToArray();
+        string[] _name = json.Properties().Select(item => item.Name).ToArray();
         string[] _value = json.Properties().Select(item => item.Value.ToString()).ToArray();
         string AES_CREATE_ID = string.Empty;
         string AES_Client_ID = string.Empty;
@@ -228,7 +228,7 @@ public partial class LineNotifyCallback : System.Web.UI.Page
         if (HttpPost(System.Web.Configuration.WebConfigurationManager.AppSettings["TokenURL"], _paramName, _paraVal, ref resToken, "") == CONST_SUCCEED)
         {
             JObject json2 = JObject.Parse(resToken);
-            string[] _name2 = json2.Properties().Select(item => item.Name.ToString()).ToArray();
+            string[] _name2 = json2.Properties().Select(item => item.Name).ToArray();
             string[] _value2 = json2.Properties().Select(item => item.Value.ToString()).ToArray();
             if (_value2 != null)
             {
