@@ -221,10 +221,8 @@ public partial class LineNotifyCallback : System.Web.UI.Page
         string errStr = string.Empty;
         bool succeed = false;
 
-        string _Client_ID = AES_Client_ID;
-        string paraClient_Secret = _Client_Secret;
         string[] _paramName = { "grant_type", "code", "redirect_uri", "client_id", "client_secret" };
-        string[] _paraVal = {"authorization_code", code_str, CallbackURL_str, _Client_ID, paraClient_Secret };
+        string[] _paraVal = {"authorization_code", code_str, CallbackURL_str, AES_Client_ID, _Client_Secret };
         if (HttpPost(System.Web.Configuration.WebConfigurationManager.AppSettings["TokenURL"], _paramName, _paraVal, ref resToken, "") == CONST_SUCCEED)
         {
             JObject json2 = JObject.Parse(resToken);
